@@ -10,7 +10,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Android.Net.Wifi;
-using Android.Locations;
 using Android.Preferences;
 using Android.Net;
 using Java.Interop;

@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Preferences;
 using Android.Views;
 using Android.Widget;
-using Android.Locations;
 
 namespace MW_App
 {

@@ -28,7 +28,7 @@ namespace MW_App
                 new Item(Item.eValueType.GRADE, 0),
                 new Item(Item.eValueType.SLOPE, 0)
             };
-            mAdapter = new ItemsAdapter(Activity, Resource.Layout.item_list_item, ref mItems);
+            mAdapter = new ItemsAdapter(Activity, Resource.Layout.MessurmentItem, ref mItems);
         }
 
         public ItemsAdapter ListAdapter { get { return mAdapter; } }

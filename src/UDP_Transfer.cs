@@ -288,9 +288,9 @@ namespace MW_App
 
             UdpClient.Close();
             MW_IPAddress = null;
-            // After a timeout or a Close, the loop rebinds by rediscovering. That starts another
-            // receive thread, even after abort.
-            Discover(false);
+            // After a timeout the loop rebinds by rediscovering; after Close it ends.
+            if (!abort)
+                Discover(false);
         }
 
         void UDP_Send_Ack(UdpClient UdpClient, IPAddress IPAddress, byte SocketID, UInt32 AckNo)
