@@ -78,8 +78,8 @@ namespace MW_App
                 if (iGrade != null) iGrade.Value = NextSlopeX;
                 if (iSlope != null) iSlope.Value = NextSlopeY;
                 // The locomotive speed arrives signed, probably by direction, and only its
-                // magnitude is shown. Math.Abs on sbyte -128 throws OverflowException.
-                if (iLokSpeed != null) iLokSpeed.Value = Math.Abs(LokSpeed);
+                // magnitude is shown; widened first, so -128 gives 128.
+                if (iLokSpeed != null) iLokSpeed.Value = Math.Abs((int)LokSpeed);
                 if (iVoltage != null) iVoltage.Value = NextRailVoltage;
                 mAdapter.NotifyDataSetChanged();
             }, null);

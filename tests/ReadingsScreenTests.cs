@@ -14,9 +14,9 @@ namespace MW_App.Tests
         [Fact]
         public void First_start_stores_the_defaults_and_a_second_start_keeps_the_stored_set()
         {
-            string preferences = App.NewPreferences();
+            string preferences = Started.NewPreferences();
             string file = Path.Combine(preferences, "preferences.json");
-            using (var app = new App(preferences))
+            using (var app = Started.App(preferences))
             {
                 app.WaitFor("Wi-Fi on\n" + FourRows);
             }
@@ -25,7 +25,7 @@ namespace MW_App.Tests
             Assert.Equal(new[] { "0", "1", "2", "3" }, stored.GetProperty("Visible").Deserialize<string[]>());
 
             File.WriteAllText(file, "{\"FirstStart\":false,\"Visible\":[\"5\",\"1\"]}");
-            using (var app = new App(preferences))
+            using (var app = Started.App(preferences))
             {
                 app.WaitFor("row 0: Distance (80 px) | 0 cm (200 px)\nrow 1: Rail voltage (80 px) | 0.0V (200 px)\n[");
             }
@@ -34,7 +34,7 @@ namespace MW_App.Tests
         [Fact]
         public void Tapping_a_row_cycles_its_unit_and_only_distance_answers_a_long_press()
         {
-            using var app = new App(App.NewPreferences());
+            using var app = Started.App(Started.NewPreferences());
             app.WaitFor(FourRows);
             foreach (string unit in new[] { "0.00 m/s", "0.0 km/h (H0)", "0.0 cm/s" })
             {
@@ -55,7 +55,7 @@ namespace MW_App.Tests
         [Fact]
         public void The_arrows_do_nothing_while_no_wagon_has_answered()
         {
-            using var app = new App(App.NewPreferences());
+            using var app = Started.App(Started.NewPreferences());
             app.WaitFor(FourRows);
             app.Send("click imageView1", "click imageView2", "tap 0");
             app.WaitFor("0.00 m/s");
@@ -64,7 +64,7 @@ namespace MW_App.Tests
         [Fact]
         public void Back_on_the_readings_screen_closes_the_link_and_the_app_ends()
         {
-            using var app = new App(App.NewPreferences());
+            using var app = Started.App(Started.NewPreferences());
             app.WaitFor(FourRows);
             app.Send("back");
             Assert.True(app.Exits());

@@ -22,7 +22,7 @@ namespace MW_App.Tests
         }
 
         [Fact]
-        public void Readings_average_the_newest_8_of_16_samples_and_a_zero_speed_shows_at_once()
+        public void Readings_average_the_newest_8_of_16_samples_a_zero_speed_shows_at_once_and_loco_speed_its_magnitude()
         {
             var sensorData = new SensorData(new Activity());
             sensorData.Set_Visible(new[] { "0", "1", "2", "3", "4", "5" }, 0, 0);
@@ -40,10 +40,11 @@ namespace MW_App.Tests
             Assert.Equal(5, sensorData.iLokSpeed.Value);
             Assert.Equal(15, sensorData.iDistance.Value);
 
-            sensorData.Set_SensorData(0, 16, 80, -80, 0, 80);
+            sensorData.Set_SensorData(0, 16, 80, -80, -128, 80);
             Host.Ui.RunPending();
             Assert.Equal(0, sensorData.iSpeed.Value);
             Assert.Equal(80, sensorData.iGrade.Value);
+            Assert.Equal(128, sensorData.iLokSpeed.Value);
         }
 
         static Item.eValueType[] Types(SensorData sensorData, int count)
