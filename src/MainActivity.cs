@@ -190,9 +190,12 @@ namespace MW_App
             ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences (this);
             ISharedPreferencesEditor preferencesEditor = prefs.Edit ();
 
-            // Units are saved before leaving, since Set_Visible reloads them when coming back.
-            preferencesEditor.PutInt ("LastDistanceUnit", (int)SensorData.DistanceUnit);
-            preferencesEditor.PutInt ("LastSpeedUnit", (int)SensorData.SpeedUnit);
+            // Units are saved before leaving, since Set_Visible reloads them when coming back; a
+            // hidden row keeps its stored unit.
+            if (SensorData.iDistance != null)
+                preferencesEditor.PutInt ("LastDistanceUnit", (int)SensorData.DistanceUnit);
+            if (SensorData.iSpeed != null)
+                preferencesEditor.PutInt ("LastSpeedUnit", (int)SensorData.SpeedUnit);
 
             preferencesEditor.Apply ();
 

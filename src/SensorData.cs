@@ -224,21 +224,19 @@ namespace MW_App
         }
 
         /// <summary>
-        /// This assumes speed is item 0. After Set_Visible hides speed, item 0 is another type, or
-        /// the list is empty and this throws.
+        /// The unit of the speed item wherever it stands in the list; only while speed is visible.
         /// </summary>
         public byte SpeedUnit
         {
-            get { return mItems[0].Unit; }
+            get { return iSpeed.Unit; }
         }
 
         /// <summary>
-        /// This assumes distance is item 1, with the same dependency on the visible set as
-        /// SpeedUnit.
+        /// The unit of the distance item, the same way as SpeedUnit.
         /// </summary>
         public byte DistanceUnit
         {
-            get { return mItems[1].Unit; }
+            get { return iDistance.Unit; }
         }
     }
 

@@ -15,16 +15,15 @@ namespace MW_App.Tests
         public void First_start_stores_the_defaults_and_a_second_start_keeps_the_stored_set()
         {
             string preferences = Started.NewPreferences();
-            string file = Path.Combine(preferences, "preferences.json");
             using (var app = Started.App(preferences))
             {
                 app.WaitFor("Wi-Fi on\n" + FourRows);
             }
-            var stored = JsonDocument.Parse(File.ReadAllText(file)).RootElement;
+            var stored = Started.Stored(preferences);
             Assert.False(stored.GetProperty("FirstStart").GetBoolean());
             Assert.Equal(new[] { "0", "1", "2", "3" }, stored.GetProperty("Visible").Deserialize<string[]>());
 
-            File.WriteAllText(file, "{\"FirstStart\":false,\"Visible\":[\"5\",\"1\"]}");
+            File.WriteAllText(Path.Combine(preferences, "preferences.json"), "{\"FirstStart\":false,\"Visible\":[\"5\",\"1\"]}");
             using (var app = Started.App(preferences))
             {
                 app.WaitFor("row 0: Distance (80 px) | 0 cm (200 px)\nrow 1: Rail voltage (80 px) | 0.0V (200 px)\n[");

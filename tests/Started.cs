@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.Json;
 using System.Threading;
 using Xunit;
 
@@ -36,6 +37,14 @@ namespace MW_App.Tests
         public static string NewPreferences()
         {
             return Directory.CreateTempSubdirectory("mw_app").FullName;
+        }
+
+        /// <summary>
+        /// The shared preferences that the app stored in that folder.
+        /// </summary>
+        public static JsonElement Stored(string preferences)
+        {
+            return JsonDocument.Parse(File.ReadAllText(Path.Combine(preferences, "preferences.json"))).RootElement;
         }
 
         Started(string program, params string[] settings)

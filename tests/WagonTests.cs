@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -15,7 +12,7 @@ namespace MW_App.Tests
     /// </summary>
     public class WagonTests
     {
-        const string Readings = "--speed 1234 --grade 25 --slope -12 --voltage 160 --loco -40";
+        internal const string Readings = "--speed 1234 --grade 25 --slope -12 --voltage 160 --loco -40";
 
         static int Distance(string screen)
         {
@@ -72,55 +69,23 @@ namespace MW_App.Tests
             app.WaitFor(screen => Distance(screen) > 0, "the distance counting up");
         }
 
-        /// <summary>
-        /// A data packet with one record, chunks being the whole record's length, cut to length.
-        /// </summary>
-        static byte[] Data(int sequence, int speed, int distance, int grade, int slope, int length = 27)
-        {
-            var data = new byte[27];
-            data[0] = 0x11;
-            BitConverter.TryWriteBytes(data.AsSpan(1), (ushort)sequence);
-            BitConverter.TryWriteBytes(data.AsSpan(3), (ushort)27);
-            BitConverter.TryWriteBytes(data.AsSpan(5), (ushort)speed);
-            BitConverter.TryWriteBytes(data.AsSpan(7), distance);
-            BitConverter.TryWriteBytes(data.AsSpan(11), (short)grade);
-            BitConverter.TryWriteBytes(data.AsSpan(13), (short)slope);
-            return data.Take(length).ToArray();
-        }
-
         [Fact]
         public void Receive_acks_the_expected_sequence_signs_slopes_ignores_short_packets_and_repeats_a_reset_until_distance_is_0()
         {
-            using var discovery = new UdpClient(new IPEndPoint(IPAddress.Broadcast, 55555));
-            using var wagon = new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.2"), 55555));
-            wagon.Client.ReceiveTimeout = discovery.Client.ReceiveTimeout = 10000;
+            using var wagon = new PlayedWagon();
             using var app = Started.App(Started.NewPreferences());
-            IPEndPoint from = null;
-            byte[] hello = discovery.Receive(ref from);
-            var appAddress = new IPEndPoint(IPAddress.Parse(Encoding.ASCII.GetString(hello, 1, 16).TrimEnd('\0')), 55555);
-            app.WaitFor("Speed");
-
-            // Sends a packet and returns what the app sends back, up to the ack of the next data packet.
-            List<byte[]> Exchange(byte[] packet)
-            {
-                wagon.Send(packet, packet.Length, appAddress);
-                var replies = new List<byte[]>();
-                do replies.Add(wagon.Receive(ref from));
-                while ((replies[^1][0] & 0x0F) != 0x08);
-                return replies;
-            }
+            wagon.Bind(app);
             int Ack(List<byte[]> replies) => replies[^1][1] | (replies[^1][2] << 8);
             bool Resets(List<byte[]> replies) => replies.Any(reply => (reply[0] & 0x0F) == 0x02 && reply[1] == ' ');
 
-            wagon.Send(new byte[] { 0x11, 0, 0, 27 }, 4, appAddress);
             int sequence = 1000;
             for (int i = 0; i < 8; i++, sequence += 27)
             {
-                Assert.Equal(sequence + 27, Ack(Exchange(Data(sequence, 80, 500, -16, 16))));
+                Assert.Equal(sequence + 27, Ack(wagon.Exchange(PlayedWagon.Data(sequence, 80, 500, -16, 16))));
             }
-            Assert.Equal(sequence, Ack(Exchange(Data(sequence + 100, 4000, 900, 400, 400))));
-            wagon.Send(new byte[] { 0x11, 0, 0, 27 }, 4, appAddress);
-            Assert.Equal(sequence + 27, Ack(Exchange(Data(sequence, 4000, 900, 400, 400, length: 20))));
+            Assert.Equal(sequence, Ack(wagon.Exchange(PlayedWagon.Data(sequence + 100, 4000, 900, 400, 400))));
+            wagon.Send(new byte[] { 0x11, 0, 0, 27 });
+            Assert.Equal(sequence + 27, Ack(wagon.Exchange(PlayedWagon.Data(sequence, 4000, 900, 400, 400, length: 20))));
             app.WaitFor("| 8.0 cm/s (", "| 500 cm (", "Grade (120 px) | -1.6% (", "Slope (120 px) | 1.6% (");
 
             app.Send("long 1");
@@ -128,9 +93,9 @@ namespace MW_App.Tests
             app.Send("ok");
             app.WaitFor(screen => !screen.Contains("dialog"), "the dialog closed");
             sequence += 27;
-            Assert.True(Resets(Exchange(Data(sequence, 80, 500, -16, 16))));
-            Assert.True(Resets(Exchange(Data(sequence += 27, 80, 0, -16, 16))));
-            Assert.False(Resets(Exchange(Data(sequence += 27, 80, 3, -16, 16))));
+            Assert.True(Resets(wagon.Exchange(PlayedWagon.Data(sequence, 80, 500, -16, 16))));
+            Assert.True(Resets(wagon.Exchange(PlayedWagon.Data(sequence += 27, 80, 0, -16, 16))));
+            Assert.False(Resets(wagon.Exchange(PlayedWagon.Data(sequence += 27, 80, 3, -16, 16))));
         }
     }
 }

@@ -94,7 +94,7 @@ namespace Android.Content
             public ISharedPreferencesEditor PutInt(string key, int value) { changes[key] = value; return this; }
 
             /// <summary>
-            /// Stores the changes in memory and in the file.
+            /// Stores the changes in memory and in the file, which is replaced whole.
             /// </summary>
             public void Apply()
             {
@@ -104,7 +104,8 @@ namespace Android.Content
                     {
                         preferences.values[change.Key] = JsonSerializer.SerializeToElement(change.Value);
                     }
-                    File.WriteAllText(preferences.file, JsonSerializer.Serialize(preferences.values));
+                    File.WriteAllText(preferences.file + ".new", JsonSerializer.Serialize(preferences.values));
+                    File.Move(preferences.file + ".new", preferences.file, true);
                 }
                 changes.Clear();
             }
