@@ -157,7 +157,7 @@ namespace MW_App
                                         switch (_Unit)
                                         {
                                             case 0: return (_Value * 393.0 / 1000.0).ToString("0.0") + " in";
-                                            case 1: return (_Value * 328.0 / 100000.0).ToString("0.00") + " ft";
+                                            case 1: return (_Value * 328.0 / 10000.0).ToString("0.00") + " ft";
                                             // The scaled km figure times 0.621 gives scaled miles,
                                             // e.g. 10000 cm gives 5.40 mil.
                                             case 2: return (_Value * 87.0 * 621.0 / 100000000.0).ToString("0.00") + " mil (H0)";

@@ -40,8 +40,8 @@ namespace MW_App
         private ListView mListView;
 
         /// <summary>
-        /// Static, so data and the UDP link survive activity recreation and are only built once per
-        /// process.
+        /// Static, so data and the UDP link survive activity recreation; the link is built again
+        /// only after Back has closed it.
         /// </summary>
         public static SensorData SensorData;
         public static UDP_Transfer Udp_Transfer;
@@ -118,8 +118,8 @@ namespace MW_App
 
             if (Udp_Transfer == null)
             {
-                // Starts discovery of the wagon once per process, after SensorData exists, since
-                // it receives SensorData.
+                // Starts discovery of the wagon at the first start and after Back closed the link,
+                // after SensorData exists, since it receives SensorData.
                 Udp_Transfer = new UDP_Transfer (ref SensorData, this); 
                 Udp_Transfer.Discover (true);
             }
@@ -236,6 +236,7 @@ namespace MW_App
             {
                 case eView.VIEW_SENSORDATA:
                     Udp_Transfer.Close ();
+                    Udp_Transfer = null;
                     base.OnBackPressed();
                     break;
                 case eView.VIEW_CONFIG:

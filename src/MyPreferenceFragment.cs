@@ -41,7 +41,7 @@ namespace MW_App
 
         /// <summary>
         /// Parameterless constructor for the system to recreate the fragment; mainActivity is then
-        /// null and the dialogs here need it.
+        /// null, so the dialogs here use the fragment's own Activity.
         /// </summary>
         public MyPreferenceFragment()
         {
@@ -110,7 +110,7 @@ namespace MW_App
 
         private void Cmd_ResetDistance_PreferenceClick (object sender, Preference.PreferenceClickEventArgs e)
         {
-            new AlertDialog.Builder(this.mainActivity)
+            new AlertDialog.Builder(this.Activity)
             .SetPositiveButton (Resource.String.OK, (EventHandler<DialogClickEventArgs>)((mainActivity, args) =>
             {
                 MainActivity.Udp_Transfer.Send_ResetDistance ();
@@ -127,7 +127,7 @@ namespace MW_App
 
         private void Cmd_Calibration_PreferenceClick (object sender, Preference.PreferenceClickEventArgs e)
         {
-            new AlertDialog.Builder(this.mainActivity)
+            new AlertDialog.Builder(this.Activity)
                 .SetPositiveButton (Resource.String.OK, (EventHandler<DialogClickEventArgs>)((mainActivity, args) =>
                             {
                                 MainActivity.Udp_Transfer.Send_Calibration();
@@ -175,8 +175,13 @@ namespace MW_App
 
         private void Txt_LocoAddress_PreferenceChange (object sender, Preference.PreferenceChangeEventArgs e)
         {
-            // Same 16-bit parse; a bad entry throws.
-            New_Lok_Address = Convert.ToUInt16((string)e.NewValue, 10);
+            // A 16-bit number; an empty or larger entry is refused and not stored.
+            if (!UInt16.TryParse((string)e.NewValue, out UInt16 Address))
+            {
+                e.Handled = false;
+                return;
+            }
+            New_Lok_Address = Address;
             New_Lok_Address_set = true;
 
             txt_LocoAddress.Summary = New_Lok_Address.ToString("0");
@@ -194,7 +199,12 @@ namespace MW_App
 
         private void Txt_DCC_Address_PreferenceChange (object sender, Preference.PreferenceChangeEventArgs e)
         {
-            New_DCC_Address = Convert.ToUInt16((string)e.NewValue, 10);
+            if (!UInt16.TryParse((string)e.NewValue, out UInt16 Address))
+            {
+                e.Handled = false;
+                return;
+            }
+            New_DCC_Address = Address;
             New_DCC_Address_set = true;
 
             txt_DCC_Address.Summary = New_DCC_Address.ToString("0");

@@ -22,7 +22,7 @@ namespace MW_App.Tests
         [InlineData(DISTANCE, 0, 2, 10000, "8.70 km (H0)")]
         [InlineData(DISTANCE, 0, 5, 10000, "10000 cm")]
         [InlineData(DISTANCE, 1, 0, 10000, "3930.0 in")]
-        [InlineData(DISTANCE, 1, 1, 10000, "32.80 ft")]
+        [InlineData(DISTANCE, 1, 1, 10000, "328.00 ft")]
         [InlineData(DISTANCE, 1, 2, 10000, "5.40 mil (H0)")]
         [InlineData(DISTANCE, 1, 3, 10000, "10000 cm")]
         [InlineData(DISTANCE, 1, 4, 10000, "3930.0 in")]

@@ -32,23 +32,23 @@ namespace MW_App.Tests
         }
 
         [Fact]
-        public void An_entered_DCC_address_goes_to_the_wagon()
+        public void An_entered_DCC_address_goes_to_the_wagon_and_one_too_large_is_refused()
         {
             using var wagon = Started.Wagon(WagonTests.Readings.Split(' '));
             using var app = Started.App(Started.NewPreferences());
             OpenSettings(app);
-            app.Send("pref DCC_Address 1234");
+            app.Send("pref DCC_Address 70000", "pref DCC_Address 1234");
             wagon.WaitForLine("DCC address 1234");
             app.WaitFor("pref DCC_Address: DCC address = 1234 (1234)\n");
         }
 
         [Fact]
-        public void A_loco_address_and_auto_go_to_the_wagon_and_auto_disables_the_address()
+        public void A_loco_address_and_auto_go_to_the_wagon_and_auto_disables_the_address_and_one_too_large_is_refused()
         {
             using var wagon = Started.Wagon(WagonTests.Readings.Split(' '));
             using var app = Started.App(Started.NewPreferences());
             OpenSettings(app);
-            app.Send("pref LocoAddress 77");
+            app.Send("pref LocoAddress 70000", "pref LocoAddress 77");
             wagon.WaitForLine("loco address 77, auto off");
             app.Send("pref Loco_Address_Auto");
             wagon.WaitForLine("loco address 77, auto on");
@@ -111,7 +111,7 @@ namespace MW_App.Tests
             wagon.Send(PlayedWagon.Config(3, 5, false));
             app.WaitFor("pref DCC_Address: DCC address = 3 (3)\npref LocoAddress: Loco address = 5 (5)\npref Loco_Address_Auto: Loco address automatic = False\n", "Wagon firmware (1.2.3)");
 
-            app.Send("pref DCC_Address 1234");
+            app.Send("pref DCC_Address 70000", "pref DCC_Address 1234");
             Assert.Equal(new byte[] { 0x04, 0xD2 }, wagon.Command('a')[3..5]);
             wagon.Send(PlayedWagon.Config(3, 5, false));
             Assert.Equal(new byte[] { 0x04, 0xD2 }, wagon.Command('a')[3..5]);

@@ -138,6 +138,11 @@ namespace Android.App
 
     public class Fragment
     {
+        /// <summary>
+        /// The activity the fragment was added to.
+        /// </summary>
+        public Activity Activity { get; internal set; }
+
         public virtual void OnCreate(Bundle savedInstanceState)
         {
         }
@@ -189,6 +194,7 @@ namespace Android.App
         {
             Host.Ui.Post(_ =>
             {
+                fragment.Activity = activity;
                 fragment.OnCreate(null);
                 ViewGroup container = activity.FindViewById<ViewGroup>(containerViewId);
                 container.AddView(fragment.OnCreateView(LayoutInflater.From(activity), container, null));

@@ -108,6 +108,11 @@ namespace Android.Preferences
             }
 
             public object NewValue { get; }
+
+            /// <summary>
+            /// Set false by a handler to refuse the value, which is then not stored.
+            /// </summary>
+            public bool Handled { get; set; } = true;
         }
 
         /// <summary>
@@ -145,12 +150,13 @@ namespace Android.Preferences
 
         /// <summary>
         /// A new value goes through PreferenceChange, which still sees the old state, and is then
-        /// stored.
+        /// stored unless a handler refused it.
         /// </summary>
         internal void Change(object newValue)
         {
-            PreferenceChange?.Invoke(this, new PreferenceChangeEventArgs(newValue));
-            Stored = newValue;
+            PreferenceChangeEventArgs args = new PreferenceChangeEventArgs(newValue);
+            PreferenceChange?.Invoke(this, args);
+            if (args.Handled) Stored = newValue;
         }
 
         /// <summary>
