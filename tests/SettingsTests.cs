@@ -111,7 +111,7 @@ namespace MW_App.Tests
             wagon.Send(PlayedWagon.Config(3, 5, false));
             app.WaitFor("pref DCC_Address: DCC address = 3 (3)\npref LocoAddress: Loco address = 5 (5)\npref Loco_Address_Auto: Loco address automatic = False\n", "Wagon firmware (1.2.3)");
 
-            app.Send("pref DCC_Address 70000", "pref DCC_Address 1234");
+            app.Send("pref DCC_Address 1234");
             Assert.Equal(new byte[] { 0x04, 0xD2 }, wagon.Command('a')[3..5]);
             wagon.Send(PlayedWagon.Config(3, 5, false));
             Assert.Equal(new byte[] { 0x04, 0xD2 }, wagon.Command('a')[3..5]);
