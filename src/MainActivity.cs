@@ -45,7 +45,7 @@ namespace MW_App
         /// </summary>
         public static SensorData SensorData;
         public static UDP_Transfer Udp_Transfer;
-        private static MyPreferenceFragment mFragment1;
+        private static MyPreferenceFragment mPreferenceFragment;
 
         private void SetView(eView View)
         {
@@ -71,10 +71,10 @@ namespace MW_App
                     SetContentView (Resource.Layout.Config);
                     // A new fragment is made each time the settings open, and it asks the wagon
                     // for its config when created.
-                    mFragment1 = new MyPreferenceFragment (this);
+                    mPreferenceFragment = new MyPreferenceFragment (this);
 
                     var fragmentTransaction = FragmentManager.BeginTransaction ();
-                    fragmentTransaction.Add (Resource.Id.frameLayout1, mFragment1);
+                    fragmentTransaction.Add (Resource.Id.frameLayout1, mPreferenceFragment);
                     fragmentTransaction.Commit ();
                     break;
                 }
@@ -169,11 +169,11 @@ namespace MW_App
             if (SensorData.GetValueType((Byte)e.Position) == Item.eValueType.DISTANCE)
             {
                 new AlertDialog.Builder(this)
-                    .SetPositiveButton (Resource.String.OK, (EventHandler<DialogClickEventArgs>)((mainActivity, args) =>
+                    .SetPositiveButton (Resource.String.OK, (EventHandler<DialogClickEventArgs>)((sender, args) =>
                             {
                                 MainActivity.Udp_Transfer.Send_ResetDistance ();
                             }))
-                    .SetNegativeButton(Resource.String.Cancel, (EventHandler<DialogClickEventArgs>)((mainActivity, args) =>
+                    .SetNegativeButton(Resource.String.Cancel, (EventHandler<DialogClickEventArgs>)((sender, args) =>
                             {
                             }))
                     .SetMessage(Resource.String.QResetDistance)
@@ -222,7 +222,7 @@ namespace MW_App
             IEnumerable<string> visibles = prefs.GetStringSet ("Visible", null);
 
             SensorData.Set_Visible (visibles, prefs.GetInt ("LastSpeedUnit", 0), prefs.GetInt ("LastDistanceUnit", 0));
-            SensorData.UnitFormat (mFragment1.UnitFormat);
+            SensorData.UnitFormat (mPreferenceFragment.UnitFormat);
             SetView (eView.VIEW_SENSORDATA);
         }
 
@@ -245,7 +245,7 @@ namespace MW_App
 
                     IEnumerable<string> visibles = prefs.GetStringSet ("Visible", null);
                     SensorData.Set_Visible (visibles, prefs.GetInt ("LastSpeedUnit", 0), prefs.GetInt ("LastDistanceUnit", 0));
-                    SensorData.UnitFormat (mFragment1.UnitFormat);
+                    SensorData.UnitFormat (mPreferenceFragment.UnitFormat);
                     SetView (eView.VIEW_SENSORDATA);
                     break;
             }
@@ -285,7 +285,7 @@ namespace MW_App
                     // Called from outside the UI thread, so the fragment update is posted to it.
                     RunOnUiThread (() =>
                         {
-                            mFragment1.Set_Config(DCC_Address, Lok_Address, Lok_Address_Auto, MW_Firmware);
+                            mPreferenceFragment.Set_Config(DCC_Address, Lok_Address, Lok_Address_Auto, MW_Firmware);
                         });
                 }
         }

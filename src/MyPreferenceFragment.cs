@@ -21,7 +21,7 @@ namespace MW_App
         /// </summary>
         private static EditTextPreference txt_LocoAddress;
         private static EditTextPreference txt_DCC_Address;
-        private static CheckBoxPreference chk_Lok_Addres_Auto;
+        private static CheckBoxPreference chk_Lok_Address_Auto;
         private static Preference cmd_Calibration;
         private static Preference cmd_ResetDistance;
 
@@ -30,7 +30,7 @@ namespace MW_App
         /// </summary>
         public UInt32 New_DCC_Address;
         public UInt32 New_Lok_Address;
-        public Boolean New_Lok_address_Auto;
+        public Boolean New_Lok_Address_Auto;
 
         /// <summary>
         /// True while a user edit waits for the wagon to confirm it.
@@ -72,8 +72,8 @@ namespace MW_App
             txt_DCC_Address = (EditTextPreference)FindPreference ("DCC_Address");
             txt_DCC_Address.Enabled = false;
             txt_DCC_Address.PreferenceClick += Txt_DCC_Address_PreferenceClick;
-            chk_Lok_Addres_Auto = (CheckBoxPreference)FindPreference ("Loco_Address_Auto");
-            chk_Lok_Addres_Auto.Enabled = false;
+            chk_Lok_Address_Auto = (CheckBoxPreference)FindPreference ("Loco_Address_Auto");
+            chk_Lok_Address_Auto.Enabled = false;
 
             cmd_Calibration = (Preference)FindPreference ("Calibration");
             cmd_ResetDistance= (Preference)FindPreference ("ResetDistance");
@@ -86,7 +86,7 @@ namespace MW_App
 
             txt_DCC_Address.PreferenceChange += Txt_DCC_Address_PreferenceChange;
             txt_LocoAddress.PreferenceChange += Txt_LocoAddress_PreferenceChange;
-            chk_Lok_Addres_Auto.PreferenceChange += Chk_Lok_Addres_Auto_PreferenceChange;
+            chk_Lok_Address_Auto.PreferenceChange += Chk_Lok_Address_Auto_PreferenceChange;
             cmd_Calibration.PreferenceClick += Cmd_Calibration_PreferenceClick;
             cmd_ResetDistance.PreferenceClick += Cmd_ResetDistance_PreferenceClick;
 
@@ -111,11 +111,11 @@ namespace MW_App
         private void Cmd_ResetDistance_PreferenceClick (object sender, Preference.PreferenceClickEventArgs e)
         {
             new AlertDialog.Builder(this.Activity)
-            .SetPositiveButton (Resource.String.OK, (EventHandler<DialogClickEventArgs>)((mainActivity, args) =>
+            .SetPositiveButton (Resource.String.OK, (EventHandler<DialogClickEventArgs>)((sender, args) =>
             {
                 MainActivity.Udp_Transfer.Send_ResetDistance ();
             }))
-            .SetNegativeButton(Resource.String.Cancel, (EventHandler<DialogClickEventArgs>)((mainActivity, args) =>
+            .SetNegativeButton(Resource.String.Cancel, (EventHandler<DialogClickEventArgs>)((sender, args) =>
             {
             }))
             .SetMessage(Resource.String.QResetDistance)
@@ -128,11 +128,11 @@ namespace MW_App
         private void Cmd_Calibration_PreferenceClick (object sender, Preference.PreferenceClickEventArgs e)
         {
             new AlertDialog.Builder(this.Activity)
-                .SetPositiveButton (Resource.String.OK, (EventHandler<DialogClickEventArgs>)((mainActivity, args) =>
+                .SetPositiveButton (Resource.String.OK, (EventHandler<DialogClickEventArgs>)((sender, args) =>
                             {
                                 MainActivity.Udp_Transfer.Send_Calibration();
                             }))
-                .SetNegativeButton(Resource.String.Cancel, (EventHandler<DialogClickEventArgs>)((mainActivity, args) =>
+                .SetNegativeButton(Resource.String.Cancel, (EventHandler<DialogClickEventArgs>)((sender, args) =>
                             {
                             }))
                 .SetMessage(Resource.String.QCalibrate)
@@ -150,24 +150,24 @@ namespace MW_App
         /// This runs before the checkbox changes, so Checked is the old state: unchecked means auto
         /// is being turned on.
         /// </summary>
-        private void Chk_Lok_Addres_Auto_PreferenceChange (object sender, Preference.PreferenceChangeEventArgs e)
+        private void Chk_Lok_Address_Auto_PreferenceChange (object sender, Preference.PreferenceChangeEventArgs e)
         {
                 // Parsed as a 16-bit number; text that is not a number or is over 65535 throws.
                 New_Lok_Address = Convert.ToUInt16(txt_LocoAddress.Text, 10);
                 New_Lok_Address_set = true;
 
-                if (chk_Lok_Addres_Auto.Checked == false)
+                if (chk_Lok_Address_Auto.Checked == false)
                 {
                     txt_LocoAddress.Enabled = false;
 
-                    New_Lok_address_Auto = true;
+                    New_Lok_Address_Auto = true;
                     MainActivity.Udp_Transfer.Send_Lok_Address(New_Lok_Address, 1);
             }
             else
             {
                 txt_LocoAddress.Enabled = true;
 
-                New_Lok_address_Auto = false;
+                New_Lok_Address_Auto = false;
                 MainActivity.Udp_Transfer.Send_Lok_Address(New_Lok_Address, 0);
             }
 
@@ -186,7 +186,7 @@ namespace MW_App
 
             txt_LocoAddress.Summary = New_Lok_Address.ToString("0");
 
-            if (chk_Lok_Addres_Auto.Checked == true)
+            if (chk_Lok_Address_Auto.Checked == true)
             {
                 MainActivity.Udp_Transfer.Send_Lok_Address (New_Lok_Address, 1);
             }
@@ -259,9 +259,9 @@ namespace MW_App
             if (New_Lok_Address_set == true)
             {
                 // A change in the auto flag alone is also resent.
-                if ((New_Lok_Address != Lok_Address) || (New_Lok_address_Auto != Lok_Address_Auto))
+                if ((New_Lok_Address != Lok_Address) || (New_Lok_Address_Auto != Lok_Address_Auto))
                 {
-                    if (New_Lok_address_Auto)
+                    if (New_Lok_Address_Auto)
                     {
                         MainActivity.Udp_Transfer.Send_Lok_Address (New_Lok_Address, 1);
                     }
@@ -283,7 +283,7 @@ namespace MW_App
 
                 New_Lok_Address = Lok_Address;
 
-                chk_Lok_Addres_Auto.Checked = Lok_Address_Auto;
+                chk_Lok_Address_Auto.Checked = Lok_Address_Auto;
                 if (Lok_Address_Auto)
                 {
                     txt_LocoAddress.Enabled = false;
@@ -293,7 +293,7 @@ namespace MW_App
                     txt_LocoAddress.Enabled = true;
                 }
 
-                chk_Lok_Addres_Auto.Enabled = true;
+                chk_Lok_Address_Auto.Enabled = true;
             }
 
         }

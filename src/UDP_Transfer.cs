@@ -252,12 +252,12 @@ namespace MW_App
                                             var Protocol_Version_K = data[5];
                                             var Lok1_Adress = data[70];
                                             var Lok2_Adress = data[71];
-                                            var Lok1_ADS_ID = (UInt32)(data[72] | (data[73] << 8));
-                                            var Lok2_ADS_ID = (UInt32)(data[74] | (data[75] << 8));
-                                            var Show_Target_Speed = data[76];
+                                            var DCC_Address = (UInt32)(data[72] | (data[73] << 8));
+                                            var Lok_Address = (UInt32)(data[74] | (data[75] << 8));
+                                            var Lok_Address_Auto = data[76];
                                             var Version_Str = Protocol_Version_U.ToString("0") + "." + Protocol_Version_P.ToString("0") + "." + Protocol_Version_K.ToString("0");
 
-                                            MainActivity.Set_Config(Lok1_ADS_ID, Lok2_ADS_ID, (Show_Target_Speed == 1), Version_Str);
+                                            MainActivity.Set_Config(DCC_Address, Lok_Address, (Lok_Address_Auto == 1), Version_Str);
 
                                             // A config reply counts as confirmation of the
                                             // calibration, the reset and the read, so all pending
