@@ -169,13 +169,13 @@ namespace MW_App
             if (SensorData.GetValueType((Byte)e.Position) == Item.eValueType.DISTANCE)
             {
                 new AlertDialog.Builder(this)
-                    .SetPositiveButton (Resource.String.OK, (EventHandler<DialogClickEventArgs>)((sender, args) =>
+                    .SetPositiveButton (Resource.String.OK, (sender, args) =>
                             {
                                 MainActivity.Udp_Transfer.Send_ResetDistance ();
-                            }))
-                    .SetNegativeButton(Resource.String.Cancel, (EventHandler<DialogClickEventArgs>)((sender, args) =>
+                            })
+                    .SetNegativeButton(Resource.String.Cancel, (sender, args) =>
                             {
-                            }))
+                            })
                     .SetMessage(Resource.String.QResetDistance)
                     .SetTitle("?")
                     .SetCancelable(false)
@@ -193,9 +193,9 @@ namespace MW_App
             // Units are saved before leaving, since Set_Visible reloads them when coming back; a
             // hidden row keeps its stored unit.
             if (SensorData.iDistance != null)
-                preferencesEditor.PutInt ("LastDistanceUnit", (int)SensorData.DistanceUnit);
+                preferencesEditor.PutInt ("LastDistanceUnit", SensorData.DistanceUnit);
             if (SensorData.iSpeed != null)
-                preferencesEditor.PutInt ("LastSpeedUnit", (int)SensorData.SpeedUnit);
+                preferencesEditor.PutInt ("LastSpeedUnit", SensorData.SpeedUnit);
 
             preferencesEditor.Apply ();
 

@@ -75,8 +75,8 @@ namespace MW_App
             chk_Lok_Address_Auto = (CheckBoxPreference)FindPreference ("Loco_Address_Auto");
             chk_Lok_Address_Auto.Enabled = false;
 
-            cmd_Calibration = (Preference)FindPreference ("Calibration");
-            cmd_ResetDistance= (Preference)FindPreference ("ResetDistance");
+            cmd_Calibration = FindPreference ("Calibration");
+            cmd_ResetDistance= FindPreference ("ResetDistance");
 
             EditTextPreference Firmware = (EditTextPreference) FindPreference ("Firmware");
             Firmware.Enabled = false;
@@ -111,13 +111,13 @@ namespace MW_App
         private void Cmd_ResetDistance_PreferenceClick (object sender, Preference.PreferenceClickEventArgs e)
         {
             new AlertDialog.Builder(this.Activity)
-            .SetPositiveButton (Resource.String.OK, (EventHandler<DialogClickEventArgs>)((sender, args) =>
+            .SetPositiveButton (Resource.String.OK, (sender, args) =>
             {
                 MainActivity.Udp_Transfer.Send_ResetDistance ();
-            }))
-            .SetNegativeButton(Resource.String.Cancel, (EventHandler<DialogClickEventArgs>)((sender, args) =>
+            })
+            .SetNegativeButton(Resource.String.Cancel, (sender, args) =>
             {
-            }))
+            })
             .SetMessage(Resource.String.QResetDistance)
             .SetTitle("?")
             .SetCancelable(false)
@@ -128,13 +128,13 @@ namespace MW_App
         private void Cmd_Calibration_PreferenceClick (object sender, Preference.PreferenceClickEventArgs e)
         {
             new AlertDialog.Builder(this.Activity)
-                .SetPositiveButton (Resource.String.OK, (EventHandler<DialogClickEventArgs>)((sender, args) =>
+                .SetPositiveButton (Resource.String.OK, (sender, args) =>
                             {
                                 MainActivity.Udp_Transfer.Send_Calibration();
-                            }))
-                .SetNegativeButton(Resource.String.Cancel, (EventHandler<DialogClickEventArgs>)((sender, args) =>
+                            })
+                .SetNegativeButton(Resource.String.Cancel, (sender, args) =>
                             {
-                            }))
+                            })
                 .SetMessage(Resource.String.QCalibrate)
                 .SetTitle("?")
                 .SetCancelable(false)

@@ -91,7 +91,7 @@ namespace MW_App
         {
             byte[] data = new byte[4];
             data[0] = (byte)((MW_SocketID << 4) | 0x02);
-            data[1] = (byte)'@'; data[2] = 1; data[3] = (byte)0x80;
+            data[1] = (byte)'@'; data[2] = 1; data[3] = 0x80;
             Send_Command(data);
         }
 
@@ -99,7 +99,7 @@ namespace MW_App
         {
             byte[] data = new byte[4];
             data[0] = (byte)((MW_SocketID << 4) | 0x02);
-            data[1] = (byte)'@'; data[2] = 1; data[3] = (byte)0x81;
+            data[1] = (byte)'@'; data[2] = 1; data[3] = 0x81;
             Send_Command(data);
         }
 
@@ -202,8 +202,8 @@ namespace MW_App
                                         UInt64 Distance = (UInt32)(data[ptr + 2] | (data[ptr + 3] << 8) | (data[ptr + 4] << 16) | (data[ptr + 5] << 24));
                                         // The high byte is cast through SByte, so the 16-bit slope
                                         // is sign-extended. For example, 0xFE 0xFF gives -2.
-                                        Int32 SlopeX = (Int32)(data[ptr + 6] | (((SByte)data[ptr + 7]) << 8));
-                                        Int32 SlopeY = (Int32)(data[ptr + 8] | (((SByte)data[ptr + 9]) << 8));
+                                        Int32 SlopeX = data[ptr + 6] | (((SByte)data[ptr + 7]) << 8);
+                                        Int32 SlopeY = data[ptr + 8] | (((SByte)data[ptr + 9]) << 8);
                                         Char Crane_Orientation = (Char)data[ptr + 10];
                                         SByte Hook_X = (SByte)data[ptr + 11];
                                         SByte Lok_Speed = (SByte)data[ptr + 12];
