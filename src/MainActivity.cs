@@ -61,8 +61,6 @@ namespace MW_App
                     this.mListView.Adapter = SensorData.ListAdapter;
                     // Rebinding the adapter to the new list view needs a refresh to fill the rows.
                     SensorData.Refresh();
-
-                    Button BtnProperties = FindViewById<Button> (Resource.Id.button1);
                     break;
                 }
 

@@ -214,9 +214,7 @@ namespace MW_App
 
         public override Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container,Bundle savedInstanceState)
         {
-            View view = base.OnCreateView (inflater, container, savedInstanceState);
-
-            return view;
+            return base.OnCreateView (inflater, container, savedInstanceState);
         }
 
         public Byte UnitFormat
