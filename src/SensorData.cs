@@ -10,13 +10,13 @@ namespace MW_App
         List<Item> mItems;
         ItemsAdapter mAdapter;
         readonly uint[] Speed_Buffer = new uint[16];
+        /// <summary>
+        /// The distance buffer is never written or read. Distance is shown unsmoothed.
+        /// </summary>
         readonly ulong[] Distance_Buffer = new ulong[16];
         readonly int[] SlopeX_Buffer = new int[16];
         readonly int[] SlopeY_Buffer = new int[16];
         readonly uint[] RailVoltage_Buffer = new uint[16];
-        /// <summary>
-        /// The distance buffer is never written or read. Distance is shown unsmoothed.
-        /// </summary>
         static byte index;
 
         public SensorData(Activity Activity)
