@@ -79,11 +79,11 @@ namespace MW_App
 
 
 
-                /// <summary>
-                /// Formats the raw value for the current type, format and unit. Speed raw is tenths
-                /// of cm/s here, e.g. 1234 gives "123.4 cm/s", "1.23 m/s" or "38.6 km/h (H0)".
-                /// </summary>
-                public string ValueString
+        /// <summary>
+        /// Formats the raw value for the current type, format and unit. Speed raw is tenths
+        /// of cm/s here, e.g. 1234 gives "123.4 cm/s", "1.23 m/s" or "38.6 km/h (H0)".
+        /// </summary>
+        public string ValueString
         {
             get
             {
@@ -140,7 +140,7 @@ namespace MW_App
                                     {
                                         switch (_Unit)
                                         {
-                                            case 0: return (_Value / 1).ToString("0") + " cm";
+                                            case 0: return _Value.ToString("0") + " cm";
                                             case 1: return (_Value / 100.0).ToString("0.00") + " m";
                                             // Raw distance is centimetres; times 87 for the scale
                                             // and divided by 100000 cm per km, e.g. 10000 cm gives
@@ -148,7 +148,7 @@ namespace MW_App
                                             case 2: return (_Value * 87.0 / 100000.0).ToString("0.00") + " km (H0)";
                                              default:
                                                 _Unit = 0;
-                                                return (_Value / 1).ToString("0") + " cm";
+                                                return _Value.ToString("0") + " cm";
                                         }
                                     }
 
@@ -161,7 +161,7 @@ namespace MW_App
                                             // The scaled km figure times 0.621 gives scaled miles,
                                             // e.g. 10000 cm gives 5.40 mil.
                                             case 2: return (_Value * 87.0 * 621.0 / 100000000.0).ToString("0.00") + " mil (H0)";
-                                            case 3: return (_Value / 1).ToString("0") + " cm";
+                                            case 3: return _Value.ToString("0") + " cm";
                                             default:
                                                 _Unit = 0;
                                                 return (_Value * 393.0 / 1000.0).ToString("0.0") + " in";
