@@ -69,7 +69,7 @@ namespace MW_App
                     SetContentView (Resource.Layout.Config);
                     // A new fragment is made each time the settings open, and it asks the wagon
                     // for its config when created.
-                    mPreferenceFragment = new MyPreferenceFragment (this);
+                    mPreferenceFragment = new MyPreferenceFragment ();
 
                     var fragmentTransaction = FragmentManager.BeginTransaction ();
                     fragmentTransaction.Add (Resource.Id.frameLayout1, mPreferenceFragment);

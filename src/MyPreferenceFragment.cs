@@ -15,7 +15,6 @@ namespace MW_App
     /// </summary>
     public class MyPreferenceFragment : PreferenceFragment
     {
-        private MainActivity mainActivity = null;
         /// <summary>
         /// Static, so the handlers reach the controls of the latest fragment.
         /// </summary>
@@ -40,16 +39,11 @@ namespace MW_App
 
 
         /// <summary>
-        /// Parameterless constructor for the system to recreate the fragment; mainActivity is then
-        /// null, so the dialogs here use the fragment's own Activity.
+        /// Parameterless, so the system can also recreate the fragment; the dialogs here use the
+        /// fragment's own Activity.
         /// </summary>
         public MyPreferenceFragment()
         {
-        }
-
-        public MyPreferenceFragment(MainActivity mainActivity)
-        {
-            this.mainActivity = mainActivity;
         }
 
         public override void OnCreate(Bundle savedInstanceState)
